@@ -19,6 +19,7 @@ namespace KCoRencuBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKCoRencuWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKCoRencuWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKCoRencuWCF/AS_GetParams", ReplyAction="http://kactus/IKCoRencuWCF/AS_GetParamsResponse")]
