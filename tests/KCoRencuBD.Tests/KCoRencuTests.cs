@@ -160,6 +160,8 @@ namespace KCoRencuBD.Tests
             stand.Restart();
             Assert.Equal(0, sql.EjecutarSQL(new object[] { "select 2", "b" }, out object dataOut, out string error));
             Assert.Equal(new object[] { "select 2", "b" }, dataOut);
+            // The new session holds no provider: its fault, and not "not logged in", is the answer
+            // to the repeated call once the login was replayed.
             object parameters = "p", owner = "o";
             FaultException fault = Assert.Throws<FaultException>(() => records.AS_GetRecords("prov", -1, out int recs, 0, "q", ref parameters, ref owner));
             Assert.Equal("Unknown provider prov", fault.Message);
