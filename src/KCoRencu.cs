@@ -322,12 +322,17 @@ namespace KCoRencuBD
 
 		/// <summary>
 		/// Stores both values so InicializaServer can rebuild the channel later with the same
-		/// arguments. Replacing the channel here does not close the previous one.
+		/// arguments. The previous channel, faulted or not, is aborted before it is replaced.
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB)
 		{
 			g_valueA = valueA;
 			g_valueB = valueB;
+
+			if (com != null)
+			{
+				((IClientChannel)com).Abort();
+			}
 
 			com = new ServiceWrapper<ServiceReference.IKCoRencuWCF>(valueA, valueB).Channel;
 		}
@@ -361,9 +366,8 @@ namespace KCoRencuBD
 
         /// <summary>
         /// The input is stored before the call so a later reconnect can log in again with it.
-        /// Communication failures and timeouts return 0 with p_data_out set to 0 and the exception
-        /// text. Because InicializaServer only treats 1 as a failure, a login that never reached
-        /// the server lets the retry go ahead.
+        /// Communication failures and timeouts return the failure code 1 with p_data_out set to 0
+        /// and the exception text, so InicializaServer raises it instead of retrying the call.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -386,13 +390,13 @@ namespace KCoRencuBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

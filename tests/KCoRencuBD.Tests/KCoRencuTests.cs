@@ -38,13 +38,16 @@ namespace KCoRencuBD.Tests
         }
 
         [Fact]
-        public void ProgramLoginWithNothingListeningReturnsZeroWithTheError()
+        public void ProgramLoginWithNothingListeningFailsWithTheError()
         {
             KCoRencu server = new KCoRencu();
             server.Set_Appserver("localhost:1", "KCoRencuWCF");
-            Assert.Equal(0, server.ProgramLogin(new object[] { "ana", "secret" }, out object dataOut, out string error));
+            Assert.Equal(1, server.ProgramLogin(new object[] { "ana", "secret" }, out object dataOut, out string error));
             Assert.Equal(0, dataOut);
             Assert.NotEmpty(error);
+            // The replayed login fails the same way, so the call is not repeated.
+            COMException ex = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+            Assert.Contains("localhost:1", ex.Message);
         }
 
         [Fact]
