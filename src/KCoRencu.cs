@@ -21,8 +21,8 @@ namespace KCoRencuBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_service;
         /// <summary>
         /// Appended to the exception type name when a timeout or communication failure is reported
         /// to the COM caller instead of being retried.
@@ -43,7 +43,7 @@ namespace KCoRencuBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_service);
             if ((ProgramLogin(g_data_in, out g_data_out, out g_Txterror)) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -326,8 +326,8 @@ namespace KCoRencuBD
 		/// </summary>
 		public void Set_Appserver(string valueA, string valueB)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
+			g_host = valueA;
+			g_service = valueB;
 
 			if (com != null)
 			{
