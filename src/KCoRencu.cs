@@ -44,7 +44,7 @@ namespace KCoRencuBD
         private void InicializaServer()
         {
             Set_Appserver(g_host, g_service);
-            if ((ProgramLogin(g_data_in, out g_data_out, out g_Txterror)) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
@@ -521,8 +521,7 @@ namespace KCoRencuBD
             try
             {
                 Object[] vlArrDataIN = (object[])pDataIN;
-                int vlRc = com.GenerarRMT(vlArrDataIN);
-                return vlRc;
+                return com.GenerarRMT(vlArrDataIN);
             }
             catch (FaultException ex)
             {
